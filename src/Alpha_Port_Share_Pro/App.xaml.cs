@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace AlphaPortSharePro
+{
+    public partial class App : Application
+    {
+    }
+}
