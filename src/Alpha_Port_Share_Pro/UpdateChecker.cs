@@ -10,7 +10,8 @@ namespace AlphaPortSharePro
 {
     public static class UpdateChecker
     {
-        private const string UpdateApiUrl =
+        private static readonly string UpdateApiUrl =
+            Environment.GetEnvironmentVariable("ALPHAPORTSHAREPRO_UPDATE_URL") ??
             "https://updates.example/license/update.php";
 
         private const string ProductName = "AlphaPortSharePro";
