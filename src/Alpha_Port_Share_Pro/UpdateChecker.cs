@@ -73,8 +73,8 @@ namespace AlphaPortSharePro
                     new Version(1, 8, 0, 0);
 
                 if (!Version.TryParse(
-                        NormalizeVersion(latestVersion!),
-                        out Version latest))
+                        NormalizeVersion(latestVersion),
+                        out Version? latest))
                 {
                     log?.Invoke(
                         "[UPDATE] Invalid version returned by server.");
@@ -93,9 +93,9 @@ namespace AlphaPortSharePro
 
                 var win = new UpdateWindow(
                     current.ToString(),
-                    latestVersion!,
+                    latestVersion,
                     releaseNotes ?? "",
-                    downloadUrl!,
+                    downloadUrl,
                     mandatory)
                 {
                     Owner = owner
