@@ -84,7 +84,7 @@ namespace AlphaPortSharePro
                 if (latest <= current)
                 {
                     log?.Invoke(
-                        $"[UPDATE] You are using the latest version " +
+                        "[UPDATE] You are using the latest version " +
                         $"({current}).");
                     return;
                 }
